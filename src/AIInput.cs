@@ -21,6 +21,8 @@ public class AIInput : MonoBehaviour
 
     private bool invulnerability = false;
 
+    private Coroutine returnToTrack;
+
     void OnEnable()
     {
         GameManager.OnStart += StartRunning;
@@ -44,7 +46,7 @@ public class AIInput : MonoBehaviour
 
     public void Move(bool value)
     {
-        if (GameManager.instance.gameState == GameManager.GameState.Gameplay)
+        if (canRun && GameManager.instance.gameState == GameManager.GameState.Gameplay)
         {
             if (value)
             {
@@ -58,8 +60,7 @@ public class AIInput : MonoBehaviour
     }
 
     /// <summary>
-    /// Falling restarts the return timer; StopCoroutine with a freshly made enumerator does not
-    /// match the running one, so an earlier timer keeps running.
+    /// Falling restarts the return timer: the running one is stopped before a new one starts.
     /// </summary>
     private void OnTriggerEnter(Collider other)
     {
@@ -68,8 +69,11 @@ public class AIInput : MonoBehaviour
             Debug.Log("OnTriggerEnterObstacle");
             characterController.Fall();
 
-            StopCoroutine(ReturnToTrack());
-            StartCoroutine(ReturnToTrack());
+            if (returnToTrack != null)
+            {
+                StopCoroutine(returnToTrack);
+            }
+            returnToTrack = StartCoroutine(ReturnToTrack());
         }
     }
 
@@ -103,7 +107,7 @@ public class AIInput : MonoBehaviour
 
     /// <summary>
     /// Polled every frame: the runner stops while any sight ray hits an obstacle and runs
-    /// otherwise, with Move ignoring both until gameplay starts.
+    /// otherwise, with Move ignoring both until the runner's random start delay has passed.
     /// </summary>
     void Update()
     {

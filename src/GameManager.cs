@@ -284,13 +284,14 @@ public class GameManager : MonoBehaviour
             OnGameOver();
 
         //bonus coint base on number of player * currentLevel
-        int coins = PlayerPrefs.GetInt("coins", 0) + BonusCharacterController.instance.bonusCharacters.Count * PlayerPrefs.GetInt("playerLevel", 0);
+        int bonusCoins = BonusCharacterController.instance.bonusCharacters.Count * PlayerPrefs.GetInt("playerLevel", 1);
+        int coins = PlayerPrefs.GetInt("coins", 0) + bonusCoins;
         PlayerPrefs.SetInt("coins", coins);
 
         yield return new WaitForSeconds(2);
 
-        // The check is on the total coins held, so the win sound can play with no runners saved.
-        if (coins > 0)
+        // The win sound plays only when this level earned coins.
+        if (bonusCoins > 0)
         {
             SoundManager.instance.PlaySound(SoundManager.instance.win);
         }

@@ -9,6 +9,8 @@ public class PlayerInput : MonoBehaviour
 
     private bool invulnerability = false;
 
+    private Coroutine returnToTrack;
+
     private SkinnedMeshRenderer meshRenderer;
 
     private void Awake()
@@ -81,8 +83,11 @@ public class PlayerInput : MonoBehaviour
             characterController.Fall();
             CameraController.instance.StopTracking();
 
-            StopCoroutine(ReturnToTrack());
-            StartCoroutine(ReturnToTrack());
+            if (returnToTrack != null)
+            {
+                StopCoroutine(returnToTrack);
+            }
+            returnToTrack = StartCoroutine(ReturnToTrack());
         }
     }
 

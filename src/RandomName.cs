@@ -21,9 +21,7 @@ public class RandomName : MonoBehaviour
 
         if (textFile != null)
         {
-            // Splitting on newline leaves a trailing carriage return on Windows-style files and
-            // can yield an empty last entry.
-            names = textFile.text.Split('\n');
+            names = textFile.text.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
             Debug.Log("names" + names.Length);
             gameObject.name = names[Random.Range(0, names.Length)];
             Debug.Log("gameObject.name" + gameObject.name);
