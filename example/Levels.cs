@@ -69,7 +69,7 @@ public static class Levels
         {
             Console.WriteLine("runner " + runner.name + ", skin " + runner.GetComponent<CharacterSkin>().skin.name);
         }
-        Console.WriteLine("finishing order: " + string.Join(", ", GameManager.instance.finishedPlayers.Select(p => p.name)));
+        Console.WriteLine("finishing order: " + string.Join(", ", Object.FindObjectsOfType<Text>().Where(t => t.name.StartsWith("Rank")).Select(t => t.text)));
         Console.WriteLine(GameManager.instance.levelType == GameManager.LevelType.Race
             ? "result: " + (GameManager.playerWin ? "won" : "lost")
             : "result: " + BonusCharacterController.instance.bonusCharacters.Count + " runners saved");
@@ -130,7 +130,7 @@ public static class Levels
         GameObject sweeper = new GameObject("Sweeper");
         sweeper.transform.localPosition = new Vector3(-6, 0, 70);
         GameObject arm = Child(sweeper, "Arm");
-        arm.transform.localRotation = Quaternion.Euler(new Vector3(0, 70, 0));
+        arm.transform.localRotation = Quaternion.Euler(new Vector3(0, 225, 0));
         for (int r = 2; r <= 10; r++)
         {
             GameObject blade = Child(arm, "Blade", new Vector3(r, 0.5f, 0));
@@ -141,7 +141,7 @@ public static class Levels
         Child(sweeper, "Model").AddComponent<Animator>();
         Rotating rotating = sweeper.AddComponent<Rotating>();
         Set(rotating, "rotatingPart", arm.AddComponent<Rigidbody>());
-        Set(rotating, "speed", -40f);
+        Set(rotating, "speed", -30f);
         sweeper.AddComponent<AnimationTime>().startTime = 0.5f;
         sweeper.AddComponent<Obstacle>().monoBehaviours = new MonoBehaviour[] { rotating };
     }

@@ -130,6 +130,7 @@ public class LevelTests
             Assert.Equal(race, Count("plays win"));
             Assert.Equal(race, Count("would show an AdMob interstitial"));
             Assert.Equal("1. " + Player.name, Text("Rank 1"));
+            Assert.True(Player.GetComponentInChildren<Animator>().GetBool("isDancing"));
             Assert.Equal("下一关", Text("Next"));
             Assert.Equal("Side", LiveCamera);
             Assert.False(Object.FindObjectOfType<Rotating>().enabled);
