@@ -148,7 +148,7 @@ namespace UnityEngine
 
         public static void InitState(int seed) => random = new System.Random(seed);
         public static int Range(int min, int max) => max > min ? random.Next(min, max) : min;
-        public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
+        public static float Range(float min, float max) => min + (float)(random.Next(int.MaxValue) / (double)(int.MaxValue - 1)) * (max - min);
     }
 
     public static class Time

@@ -129,6 +129,7 @@ public class LevelTests
             Assert.True(GameManager.playerWin);
             Assert.Equal(race, Count("plays win"));
             Assert.Equal(race, Count("would show an AdMob interstitial"));
+            Assert.Equal(race, Count("would initialize AdMob"));
             Assert.Equal("1. " + Player.name, Text("Rank 1"));
             Assert.True(Player.GetComponentInChildren<Animator>().GetBool("isDancing"));
             Assert.Equal("下一关", Text("Next"));
