@@ -69,7 +69,7 @@ public static class Levels
         {
             Console.WriteLine("runner " + runner.name + ", skin " + runner.GetComponent<CharacterSkin>().skin.name);
         }
-        Console.WriteLine("finishing order: " + string.Join(", ", Object.FindObjectsOfType<Text>().Where(t => t.name.StartsWith("Rank")).Select(t => t.text)));
+        Console.WriteLine("finishing order: " + string.Join(", ", Object.FindObjectsOfType<Text>().Where(t => t.name.StartsWith("Rank") && t.text != null).Select(t => t.text)));
         Console.WriteLine(GameManager.instance.levelType == GameManager.LevelType.Race
             ? "result: " + (GameManager.playerWin ? "won" : "lost")
             : "result: " + BonusCharacterController.instance.bonusCharacters.Count + " runners saved");
