@@ -61,6 +61,12 @@ public static class Levels
         }
     }
 
+    /// <summary>
+    /// The active virtual camera of the highest priority, or none while tracking is stopped.
+    /// </summary>
+    public static string LiveCamera => Object.FindObjectsOfType<CinemachineVirtualCamera>()
+        .OrderByDescending(c => c.Priority).Select(c => c.name).FirstOrDefault() ?? "none";
+
     public static void Press(bool hold) => Object.FindObjectOfType<PlayerInputUI>().Move(hold);
 
     public static void Report()
@@ -74,8 +80,7 @@ public static class Levels
             ? "result: " + (GameManager.playerWin ? "won" : "lost")
             : "result: " + BonusCharacterController.instance.bonusCharacters.Count + " runners saved");
         Console.WriteLine("next button: " + GameManager.instance.nextBtn.GetComponent<Text>().text);
-        CinemachineVirtualCamera live = Object.FindObjectsOfType<CinemachineVirtualCamera>().OrderByDescending(c => c.Priority).FirstOrDefault();
-        Console.WriteLine("live camera: " + (live == null ? "none" : live.name));
+        Console.WriteLine("live camera: " + LiveCamera);
         foreach (string key in new[] { "playerLevel", "levelsCompleted", "coins" })
         {
             Console.WriteLine(key + ": " + PlayerPrefs.GetInt(key, key == "playerLevel" ? 1 : 0));

@@ -25,7 +25,6 @@ public class LevelTests
 
     static Transform Player => Object.FindObjectOfType<PlayerInput>().transform;
     static Animator[] Bodies => Object.FindObjectsOfType<CharacterController>().Select(r => r.anim).ToArray();
-    static string LiveCamera => Object.FindObjectsOfType<CinemachineVirtualCamera>().OrderByDescending(c => c.Priority).First().name;
     static string Text(string name) => Object.FindObjectsOfType<Text>().First(t => t.name == name).text;
     int Count(string line) => log.ToString().Split('\n').Count(l => l.Contains(line));
 
@@ -39,8 +38,9 @@ public class LevelTests
     {
         GameObject box = new GameObject(tag) { tag = tag, layer = 8 };
         box.transform.localPosition = position;
-        box.AddComponent<BoxCollider>().size = size;
-        box.GetComponent<BoxCollider>().isTrigger = true;
+        BoxCollider collider = box.AddComponent<BoxCollider>();
+        collider.size = size;
+        collider.isTrigger = true;
         Engine.Load();
         return box;
     }
@@ -133,7 +133,7 @@ public class LevelTests
             Assert.Equal("1. " + Player.name, Text("Rank 1"));
             Assert.True(Player.GetComponentInChildren<Animator>().GetBool("isDancing"));
             Assert.Equal("下一关", Text("Next"));
-            Assert.Equal("Side", LiveCamera);
+            Assert.Equal("Side", Levels.LiveCamera);
             Assert.False(Object.FindObjectOfType<Rotating>().enabled);
         }
         Assert.Equal(3, PlayerPrefs.GetInt("playerLevel"));
@@ -151,7 +151,7 @@ public class LevelTests
         Assert.False(GameManager.playerWin);
         Assert.Equal("重新开始", Text("Next"));
         Assert.Equal("4. " + Player.name, Text("Rank 4"));
-        Assert.Equal("Back", LiveCamera);
+        Assert.Equal("Back", Levels.LiveCamera);
         Assert.Equal(0, Count("plays win") + Count("would show") + PlayerPrefs.GetInt("levelsCompleted"));
     }
 
@@ -207,9 +207,9 @@ public class LevelTests
     {
         Levels.Race();
         At(3, true);
-        Assert.Equal("Back", LiveCamera);
+        Assert.Equal("Back", Levels.LiveCamera);
         Levels.RunUntil(12);
-        Assert.Equal("Side", LiveCamera);
+        Assert.Equal("Side", Levels.LiveCamera);
     }
 
     [Fact]
