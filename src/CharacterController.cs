@@ -128,9 +128,8 @@ public class CharacterController : MonoBehaviour
 
             transform.forward = Vector3.Lerp(transform.forward, dir.normalized, 0.2f);
 
-            // Animation speed is normalised by maxSpeed; after Dance sets maxSpeed to 0 this
-            // divides by zero, but the OnTrack check still runs it.
-            anim.SetFloat("Speed", currentSpeed/maxSpeed);
+            // Animation speed is normalised by maxSpeed; after Dance sets maxSpeed to 0 it is 0.
+            anim.SetFloat("Speed", maxSpeed > 0 ? currentSpeed/maxSpeed : 0);
         }
     }
 

@@ -10,9 +10,10 @@ public class Rotating : MonoBehaviour
     private Vector3 rotVector;
     private Quaternion newRotation;
 
-    void Update()
+    void FixedUpdate()
     {
-        // Adds speed degrees per second around the vertical axis; going through MoveRotation lets
+        // Adds speed degrees per second around the vertical axis once per physics step, so each
+        // step starts from the rotation the last one moved to; going through MoveRotation lets
         // the physics engine push runners it hits.
         rotVector = rotatingPart.rotation.eulerAngles + speed * Vector3.up * Time.deltaTime;
         newRotation = Quaternion.Euler(rotVector);

@@ -419,6 +419,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => parameters[name] = value;
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object value) && (bool)value;
+        public float GetFloat(string name) => parameters.TryGetValue(name, out object value) ? (float)value : 0;
     }
 
     public class AudioClip : Object { }

@@ -132,6 +132,7 @@ public class LevelTests
             Assert.Equal(race, Count("would initialize AdMob"));
             Assert.Equal("1. " + Player.name, Text("Rank 1"));
             Assert.True(Player.GetComponentInChildren<Animator>().GetBool("isDancing"));
+            Assert.Equal(0, Player.GetComponentInChildren<Animator>().GetFloat("Speed"));
             Assert.Equal("下一关", Text("Next"));
             Assert.Equal("Side", Levels.LiveCamera);
             Assert.False(Object.FindObjectOfType<Rotating>().enabled);
