@@ -142,7 +142,7 @@ public class AIInput : MonoBehaviour
         {
             RaycastHit hit;
 
-            if (Physics.Raycast(new Ray(rayOrigins[i].position, rayOrigins[i].forward), out hit, sightDistance, (int)obstacleLayer))
+            if (Physics.Raycast(new Ray(rayOrigins[i].position, rayOrigins[i].forward), out hit, sightDistance, obstacleLayer))
             {
                 return true;
             }
