@@ -100,20 +100,20 @@ public class GameManager : MonoBehaviour
         if (levelType == LevelType.Race)
         {
             // One runner per path: e.g. 4 paths gives the player plus 3 AI.
-            int obstacleNumber = pathList.Count;
+            int runnersToSpawn = pathList.Count;
 
             GameObject player = Instantiate(playerPrefab);
             CameraController.instance.SetTarget(player.transform);
 
             players.Add(player);
 
-            obstacleNumber--;
+            runnersToSpawn--;
 
-            while(obstacleNumber > 0)
+            while(runnersToSpawn > 0)
             {
                 GameObject enemyPlayer = Instantiate(enemyPrefab);
                 players.Add(enemyPlayer);
-                obstacleNumber--;
+                runnersToSpawn--;
             }
         }
         else
