@@ -19,10 +19,10 @@ public class PlayerInput : MonoBehaviour
         meshRenderer = GetComponentInChildren<SkinnedMeshRenderer>();
         // The name is shown to other systems as the runner's display name, chosen from the
         // selected skin.
-        gameObject.name = SetPlayerName();
+        gameObject.name = GetPlayerName();
     }
 
-    string SetPlayerName()
+    string GetPlayerName()
     {
         string newName = "蓝精灵";
 
